@@ -1,9 +1,5 @@
 using System;
-using Welririx.Utility.List;
 using Welririx.UI.Web.Controls;
-using Welririx.Utility.Logging;
-using Welririx.Utility;
-using Welririx.Utility.User;
 using Welririx.CDB;
 using Welririx.Bizpartner.CDB;
 using Welririx.Core.Business;

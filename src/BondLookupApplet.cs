@@ -7,6 +7,7 @@ namespace Welririx.CDR
 	using Welririx.Core.Data;
 	using Welririx.Core.Data.Paging;
 	using Welririx.Search;
+	using Welririx.UI.Web.ClientScript;
 	using Welririx.UI.Web.Controls;
 	using Welririx.UI.Web.Events;
 

@@ -2,11 +2,9 @@ using System;
 using Welririx.CDB;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.CMS;
+using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.Utility;
-using Welririx.Utility.Messages;
 
 namespace Welririx.CDR
 {
