@@ -1,5 +1,8 @@
 // Stand-in for the Welririx platform's results: written from what the Bond module calls.
 using System;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Welririx.Host")]
 
 namespace Welririx.Core
 {

@@ -1,0 +1,15 @@
+-- Sample data for the example: contacts, employees and one application of each family.
+insert into Contact (ContactKey, FirstName, MiddleName, LastName) values (2, 'Ada', 'M', 'Moss');
+insert into Contact (ContactKey, FirstName, MiddleName, LastName) values (3, 'Ben', 'J', 'Ortiz');
+insert into Employee (EmployeeID, FirstName, LastName) values (1, 'Carla', 'Reyes');
+insert into Employee (EmployeeID, FirstName, LastName) values (2, 'Dev', 'Patel');
+insert into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (2, 7, 1);
+insert into BuildingApplication (BuildingApplicationKey, ApplicationNumber, Application) values (1, 'B-1001', 2);
+insert into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (3, 7, 2);
+insert into BuildingApplication (BuildingApplicationKey, ApplicationNumber, Application) values (2, 'B-1002', 3);
+insert into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (4, 3, 1);
+insert into PlanningApplication (PlanningApplicationKey, ApplicationNumber, Application) values (1, 'P-2001', 4);
+insert into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (5, 8, 1);
+insert into ProjectApplication (ProjectApplicationKey, ApplicationNumber, Application) values (1, 'J-3001', 5);
+insert into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (6, 2, 1);
+insert into UseApplication (UseApplicationKey, ApplicationNumber, Application) values (1, 'U-4001', 6);

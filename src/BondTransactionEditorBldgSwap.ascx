@@ -1,0 +1,2 @@
+<%@ Control %>
+<wx:EditBox id="ebBldgNo" runat="server" Bind="BuildingApplication.ApplicationNumber" PopupRuleId="OnBldgApNo" />

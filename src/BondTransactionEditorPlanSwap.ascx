@@ -1,0 +1,2 @@
+<%@ Control %>
+<wx:EditBox id="ebPlanNo" runat="server" Bind="PlanningApplication.ApplicationNumber" PopupRuleId="OnPlanApNo" />

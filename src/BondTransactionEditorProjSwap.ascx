@@ -1,0 +1,2 @@
+<%@ Control %>
+<wx:EditBox id="ebProjNo" runat="server" Bind="ProjectApplication.ApplicationNumber" PopupRuleId="OnProjApNo" />

@@ -1,0 +1,2 @@
+<%@ Control %>
+<wx:EditBox id="ebUseNo" runat="server" Bind="UseApplication.ApplicationNumber" PopupRuleId="OnUseApNo" />
