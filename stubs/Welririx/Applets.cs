@@ -384,7 +384,14 @@ namespace Welririx.UI.Web
             child.Callback = callback;
             child.Container = (UserControlContainer)FindControl(containerId);
             m_Children.Add(new VisualDelegate { AppletID = child.AppletID, Moniker = moniker, Bind = bind, Applet = child });
-            return Session.Start(child, args);
+            Result result = Session.Start(child, args);
+            // The child starts on the key its bind path holds.
+            PropertyInfo key = child.GetType().GetProperty("PrimaryKey");
+            if (key != null && key.CanWrite)
+            {
+                key.SetValue(child, CompList.GetValue(bind), null);
+            }
+            return result;
         }
 
         public VisualDelegate FindChild(string moniker)

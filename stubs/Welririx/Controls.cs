@@ -70,6 +70,7 @@ namespace Welririx.UI.Web.Controls
         /// </summary>
         public virtual void Type(string text)
         {
+            ValidationMessage = null;
             try
             {
                 SetValue(text);
@@ -341,11 +342,15 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>
-        /// Accepts the add row: links its component to the collection's owner, stores it and reads
-        /// the rows again.
+        /// Accepts a valid add row: links its component to the collection's owner, stores it and
+        /// reads the rows again.
         /// </summary>
         public Result Accept()
         {
+            if (!View.Applet.ValidatePageControls())
+            {
+                return Result.Success;
+            }
             ComponentCollection collection = (ComponentCollection)Components.GetValue(Bind);
             Component comp = (Component)Components.GetByID(AddComponent);
             PropertyInfo owner = Component.Columns(comp.GetType()).First(p => Component.ColumnName(p) == collection.OwnerColumn);

@@ -127,6 +127,10 @@ namespace Welririx.Resources
                 Contact contact = (Contact)CompList.GetByID("Contact");
                 return contact.ContactKey > 0 && !contact.LoadByKey().IsNoDataFound ? (object)contact.ContactKey : null;
             }
+            set
+            {
+                ((Contact)CompList.GetByID("Contact")).ContactKey = (int)value;
+            }
         }
 
         public override bool ValidatePageControls()
