@@ -49,6 +49,10 @@ namespace Bonds.Tests
             Assert.Equal("PB-78", Rows("select BondNumber from Bond where BondKey = 1")[0][0]);
             Run("press btnNewContact", "type ebContact 3", "press btnSave");
             Assert.Equal(1, Rows("select * from BondContact where Bond = 1 and Contact = 3").Count);
+            Run("dblclick gdContacts 1", "type ebCapacity Agent", "press btnSave");
+            Assert.Equal(1, Rows("select * from BondContact where Contact = 2 and Capacity = 'Agent'").Count);
+            Run("dblclick gdApplications 1", "type HTMLComments1 Phase one", "press btnSave");
+            Assert.Equal("Phase one", Rows("select Comments from BondApplication where BondApplicationKey = 1")[0][0]);
             Run("press btnNewTransaction", "type DropDownBox1 Release", "type ebAmount 200", "press btnSave");
             Assert.Equal(1, Rows("select * from BondTransaction where Bond = 1 and TransactionType = 'Release' and Application = 1").Count);
             string screen = Run("dblclick gdTransactions 2", "type ebAmount 150", "press btnSave");

@@ -416,7 +416,7 @@ namespace Welririx.Core.Business
         {
             if (type.IsInterface || type.IsAbstract)
             {
-                type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name.StartsWith("Welririx"))
                     .SelectMany(a => a.GetTypes())
                     .Single(t => type.IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
             }
