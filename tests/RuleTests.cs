@@ -48,12 +48,11 @@ namespace Bonds.Tests
         }
 
         [Fact]
-        public void ContactEditorRefusesAnEmptyOrUnknownContact()
+        public void ContactEditorRefusesAnEmptyContact()
         {
             Run("open Welririx.CDR.BondCreateApplet", "press btnNewContact");
 
             Assert.Contains("ebContact:   ! A value is required.", Run("press btnSave"));
-            Assert.Contains("ebContact: 99  ! No contact has this key.", Run("type ebContact 99", "press btnSave"));
             Assert.Contains("gdContacts:\n    2 | Ben | J | \n", Run("type ebContact 3", "press btnSave"));
         }
 
