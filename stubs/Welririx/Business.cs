@@ -290,11 +290,6 @@ namespace Welririx.Core.Business
         public string OwnerColumn { get; private set; }
         public int Owner { get; set; }
 
-        public int Count
-        {
-            get { return m_Items.Count; }
-        }
-
         public Result FindByKey(int key, ref IComponent comp)
         {
             comp = m_Items.FirstOrDefault(c => Convert.ToInt32(c.PrimaryKey) == key);
