@@ -1,7 +1,9 @@
 // Stand-in for the Welririx platform's search applets, written from what the Bond module calls.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -55,12 +57,15 @@ namespace Welririx.Search
                 if (range != null && range.From.Length > 0)
                 {
                     sql += " and " + range.Column + " >= @p" + values.Count;
-                    values.Add(range.From);
+                    values.Add(RangeEnd(range.Column, range.From));
                 }
                 if (range != null && range.To.Length > 0)
                 {
-                    sql += " and " + range.Column + " <= @p" + values.Count;
-                    values.Add(range.To);
+                    // The To end of a date range takes in its whole day.
+                    object to = RangeEnd(range.Column, range.To);
+                    bool day = to is DateTime && ((DateTime)to).TimeOfDay == TimeSpan.Zero;
+                    sql += " and " + range.Column + (day ? " < @p" : " <= @p") + values.Count;
+                    values.Add(day ? ((DateTime)to).AddDays(1) : to);
                 }
             }
             foreach (IDOpFreeForm op in extra.OfType<IDOpFreeForm>())
@@ -70,6 +75,17 @@ namespace Welririx.Search
             grid.SearchSql = sql + " order by 1";
             grid.SearchValues = values.ToArray();
             return grid.State.Refresh(true);
+        }
+
+        /// <summary>
+        /// A range end converted to the type of its column's property: "Bond.ReceivedDateTime" is
+        /// the property of the component class Bond in the applet's namespace.
+        /// </summary>
+        private object RangeEnd(string column, string text)
+        {
+            string[] parts = column.Split('.');
+            Type type = CompList.FindType(GetType().Namespace + "." + parts[0]);
+            return Component.ConvertTo(text, type.GetProperty(parts[1]).PropertyType);
         }
 
         /// <summary>
@@ -84,7 +100,6 @@ namespace Welririx.Search
             foreach (Grid grid in PageControls.OfType<Grid>())
             {
                 grid.SearchSql = null;
-                grid.State.SelectedKey = null;
                 grid.ReadRows();
             }
             return Result.Success;
