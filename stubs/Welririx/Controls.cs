@@ -339,11 +339,17 @@ namespace Welririx.UI.Web.Controls
                 }
             }
             Rows = rows;
+            if (!rows.Any(r => Equals(r.Key, State.SelectedKey)))
+            {
+                // A selection the rows read no longer hold is dropped.
+                State.SelectedKey = null;
+            }
         }
 
         /// <summary>
         /// Accepts a valid add row: links its component to the collection's owner, stores it and
-        /// reads the rows again.
+        /// reads the rows again. As a foreign key would, a box whose reference does not load is
+        /// refused.
         /// </summary>
         public Result Accept()
         {
@@ -353,6 +359,15 @@ namespace Welririx.UI.Web.Controls
             }
             ComponentCollection collection = (ComponentCollection)Components.GetValue(Bind);
             Component comp = (Component)Components.GetByID(AddComponent);
+            foreach (WebControl control in AddRow.Where(c => c.Bind != null))
+            {
+                IComponent reference = Components.GetValue(control.Bind.Substring(0, control.Bind.LastIndexOf('.'))) as IComponent;
+                if (reference != null && reference != comp && reference.LoadByKey().IsNoDataFound)
+                {
+                    control.ValidationMessage = "The value is not valid.";
+                    return Result.Success;
+                }
+            }
             PropertyInfo owner = Component.Columns(comp.GetType()).First(p => Component.ColumnName(p) == collection.OwnerColumn);
             ((IComponent)owner.GetValue(comp, null)).PrimaryKey = collection.Owner;
             Result result = comp.InsertRow() + collection.Load() + comp.Clear();
