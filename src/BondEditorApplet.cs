@@ -1063,6 +1063,9 @@ namespace Welririx.CDR
                                 {
                                     result += SetValidationMessage(GetDecoratedName("ddbCDRFam"), errorMessage);
                                 }
+
+                                // Keep the editor open with its message.
+                                return result;
                             }
                             else
                             {
