@@ -86,6 +86,9 @@ namespace Bonds.Tests
             string byContact = Run("type ebLastName Moss", "press QuickSearch");
             Assert.Contains("    1 | 1 | PB-77", byContact);
             Assert.DoesNotContain("Other", byContact);
+            string byDate = Run("press ClearForm", "type srRecievedDate 2026-12-01..2026-12-01", "press QuickSearch");
+            Assert.Contains("    1 | 1 | PB-77", byDate);
+            Assert.DoesNotContain("Other", byDate);
             string noFamily = Run("press ClearForm", "type ebCDRNumber B-1001", "press QuickSearch");
             Assert.Contains("ddCDRType: None  ! Select the product family of the application.", noFamily);
             string byNumber = Run("type ddCDRType Building", "press QuickSearch");
@@ -105,6 +108,7 @@ namespace Bonds.Tests
             string screen = Run("answer Yes");
             Assert.Contains("message: Bond 1 was deleted.", screen);
             Assert.Contains("gdSearch:\n  buttons", screen);
+            Assert.Contains("message: Select the bond to delete.", Run("answer OK", "press Delete"));
             foreach (string table in new[] { "BondContact", "BondTransaction", "BondApplication" })
             {
                 Assert.Equal(0, Rows("select * from " + table).Count);
@@ -125,6 +129,8 @@ namespace Bonds.Tests
                 "select gdSearch 2", "press Select"));
             Assert.Contains("    2 | 2 | 0\n", Run("accept grBonds"));
             Assert.Equal(1, Rows("select * from BondApplication where Bond = 2 and ApKey = 2").Count);
+            Assert.Contains("ebBond: 999  ! The value is not valid.", Run("type ebBond 999", "accept grBonds"));
+            Assert.Equal(0, Rows("select * from BondApplication where Bond = @p0", 999).Count);
 
             Assert.DoesNotContain("    2 | 2 |", Run("delete grBonds 2"));
             Assert.Equal(0, Rows("select * from BondApplication where Bond = 2").Count);

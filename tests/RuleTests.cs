@@ -74,8 +74,9 @@ namespace Bonds.Tests
         public void EditorKeepsStoredLinksInUse()
         {
             CreateExampleBond();
-            Run("open Welririx.CDR.BondEditorApplet 1", "press btnNewApplication", "type ddbCDRFam Planning",
-                "type ebPlanNo P-2001", "press btnSave");
+            Run("open Welririx.CDR.BondEditorApplet 1", "press btnNewApplication");
+            Assert.Contains("ddbCDRFam: None  ! Select the product family of the application.", Run("press btnSave"));
+            Run("type ddbCDRFam Planning", "type ebPlanNo P-2001", "press btnSave");
 
             Assert.Contains("message: A transaction of the bond uses this application", Run("delete gdApplications 1"));
             Assert.Equal(1, Rows("select * from BondApplication where ApKey = 2").Count);
