@@ -1,8 +1,8 @@
 -- Sample data for the example: contacts, employees and one application of each family.
 insert or ignore into Contact (ContactKey, FirstName, MiddleName, LastName) values (2, 'Ada', 'M', 'Moss');
 insert or ignore into Contact (ContactKey, FirstName, MiddleName, LastName) values (3, 'Ben', 'J', 'Ortiz');
-insert or ignore into Employee (EmployeeID, FirstName, LastName) values (1, 'Carla', 'Reyes');
-insert or ignore into Employee (EmployeeID, FirstName, LastName) values (2, 'Dev', 'Patel');
+insert or ignore into Employee (EmployeeID) values (1);
+insert or ignore into Employee (EmployeeID) values (2);
 insert or ignore into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (2, 7, 1);
 insert or ignore into BuildingApplication (BuildingApplicationKey, ApplicationNumber, Application) values (1, 'B-1001', 2);
 insert or ignore into Application (ApplicationKey, CDRProductFamily, CDRProductFamilyApplicationKey) values (3, 7, 2);

@@ -46,11 +46,6 @@ namespace Welririx.Core.Business
     public class CodeValue
     {
         public string Code { get; set; }
-
-        public override string ToString()
-        {
-            return Code;
-        }
     }
 
     /// <summary>

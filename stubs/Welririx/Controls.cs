@@ -235,8 +235,6 @@ namespace Welririx.UI.Web.Controls
 
     public class GridColumn : WebControl
     {
-        public string Header { get; set; }
-
         /// <summary>
         /// The rule a click on the column's cell raises with the cell's value.
         /// </summary>

@@ -29,13 +29,11 @@ namespace Welririx.Core
 
         public Result(object source, long code, ResultSeverity severity, string message)
         {
-            Source = source;
             Code = code;
             Severity = severity;
             Message = message;
         }
 
-        public object Source { get; private set; }
         public long Code { get; private set; }
         public ResultSeverity Severity { get; private set; }
         public string Message { get; private set; }
@@ -61,7 +59,7 @@ namespace Welririx.Core
             if (a == null) return b ?? Success;
             if (b == null) return a;
             Result worse = b.Severity > a.Severity ? b : a;
-            Result result = new Result(worse.Source, worse.Code, worse.Severity, worse.Message);
+            Result result = new Result(null, worse.Code, worse.Severity, worse.Message);
             result.IsNoDataFound = a.IsNoDataFound || b.IsNoDataFound;
             return result;
         }

@@ -12,7 +12,6 @@ namespace Welririx.Core.Data
     public enum PlatformVendor
     {
         SQLite,
-        SqlServer,
         Oracle
     }
 

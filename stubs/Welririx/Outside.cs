@@ -55,8 +55,6 @@ namespace Welririx.CDB
         }
 
         public int EmployeeID { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
     }
 }
 
@@ -67,7 +65,7 @@ namespace Welririx.Bizpartner.CDB
     /// </summary>
     public class Contact : Component
     {
-        private string m_FirstName, m_MiddleName, m_LastName;
+        private string m_FirstName, m_MiddleName;
 
         public int ContactKey { get; set; }
 
@@ -81,12 +79,6 @@ namespace Welririx.Bizpartner.CDB
         {
             get { EnsureLoaded(); return m_MiddleName; }
             set { m_MiddleName = value; }
-        }
-
-        public string LastName
-        {
-            get { EnsureLoaded(); return m_LastName; }
-            set { m_LastName = value; }
         }
     }
 }
