@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.Bizpartner.CDB;
 using Welririx.CDB;
 using Welririx.Core;
@@ -149,8 +148,12 @@ namespace Welririx.CDR
                     BondTransactions.Bond = BondKey;
                     BondTransactions.Load();
                 }
-                return BondTransactions.Cast<BondTransaction>()
-                    .Sum(t => t.TransactionType.Code == "Release" ? -t.Amount : t.Amount);
+                decimal balance = 0;
+                foreach (BondTransaction transaction in BondTransactions)
+                {
+                    balance += transaction.TransactionType.Code == "Release" ? -transaction.Amount : transaction.Amount;
+                }
+                return balance;
             }
         }
 

@@ -63,7 +63,9 @@ namespace Welririx.CDR
 
         protected override Result SetDefaultValues()
         {
-            return CompList.Add(typeof(T).FullName, "Component");
+            Result result = base.SetDefaultValues();
+            result += CompList.Add(typeof(T).FullName, "Component");
+            return result;
         }
     }
 }
