@@ -16,10 +16,10 @@ namespace Bonds.Tests
             string screen = CreateExampleBond();
 
             Assert.Contains("The new bond's key is 1", screen);
-            Assert.Equal("PB-77", Rows("select BondNumber from Bond where BondKey = 1")[0][0]);
-            Assert.Equal(1, Rows("select * from BondContact where Bond = 1 and Contact = 2 and Capacity = 'Owner'").Count);
-            Assert.Equal(1, Rows("select * from BondTransaction where Bond = 1 and Application = 2 and Amount = 500").Count);
-            Assert.Equal(1, Rows("select * from BondApplication where Bond = 1 and ApKey = 2").Count);
+            Assert.Equal("PB-77", Rows("select BondNumber from Bond where BondKey = @p0", 1)[0][0]);
+            Assert.Equal(1, Rows("select * from BondContact where Bond = @p0 and Contact = @p1 and Capacity = @p2", 1, 2, "Owner").Count);
+            Assert.Equal(1, Rows("select * from BondTransaction where Bond = @p0 and Application = @p1 and Amount = @p2", 1, 2, 500m).Count);
+            Assert.Equal(1, Rows("select * from BondApplication where Bond = @p0 and ApKey = @p1", 1, 2).Count);
         }
 
         [Fact]
@@ -32,8 +32,8 @@ namespace Bonds.Tests
             Assert.Contains("gdTransactions:\n    2 |  | 500\n", copy);
             Assert.Equal(1, Rows("select * from Bond").Count);
             Assert.Contains("The new bond's key is 2", Run("press btnSave"));
-            Assert.Equal(1, Rows("select * from BondTransaction where Bond = 2 and Application = 2").Count);
-            Assert.Equal(1, Rows("select * from BondContact where Bond = 2 and Contact = 2").Count);
+            Assert.Equal(1, Rows("select * from BondTransaction where Bond = @p0 and Application = @p1", 2, 2).Count);
+            Assert.Equal(1, Rows("select * from BondContact where Bond = @p0 and Contact = @p1", 2, 2).Count);
 
             Assert.Contains("== Bond Editor", Run("press btnView"));
             Run("press Cancel");
@@ -46,18 +46,18 @@ namespace Bonds.Tests
             CreateExampleBond();
 
             Run("open Welririx.CDR.BondEditorApplet 1", "type ebBondNumber PB-78", "press Save");
-            Assert.Equal("PB-78", Rows("select BondNumber from Bond where BondKey = 1")[0][0]);
+            Assert.Equal("PB-78", Rows("select BondNumber from Bond where BondKey = @p0", 1)[0][0]);
             Run("press btnNewContact", "type ebContact 3", "press btnSave");
-            Assert.Equal(1, Rows("select * from BondContact where Bond = 1 and Contact = 3").Count);
+            Assert.Equal(1, Rows("select * from BondContact where Bond = @p0 and Contact = @p1", 1, 3).Count);
             Run("dblclick gdContacts 1", "type ebCapacity Agent", "press btnSave");
-            Assert.Equal(1, Rows("select * from BondContact where Contact = 2 and Capacity = 'Agent'").Count);
+            Assert.Equal(1, Rows("select * from BondContact where Contact = @p0 and Capacity = @p1", 2, "Agent").Count);
             Run("dblclick gdApplications 1", "type HTMLComments1 Phase one", "press btnSave");
-            Assert.Equal("Phase one", Rows("select Comments from BondApplication where BondApplicationKey = 1")[0][0]);
+            Assert.Equal("Phase one", Rows("select Comments from BondApplication where BondApplicationKey = @p0", 1)[0][0]);
             Run("press btnNewTransaction", "type DropDownBox1 Release", "type ebAmount 200", "press btnSave");
-            Assert.Equal(1, Rows("select * from BondTransaction where Bond = 1 and TransactionType = 'Release' and Application = 1").Count);
+            Assert.Equal(1, Rows("select * from BondTransaction where Bond = @p0 and TransactionType = @p1 and Application = @p2", 1, "Release", 1).Count);
             string screen = Run("dblclick gdTransactions 2", "type ebAmount 150", "press btnSave");
             Assert.Contains("    2 | 1 | Release |  | 150\n", screen);
-            Assert.Equal(150m, Rows("select Amount from BondTransaction where BondTransactionKey = 2")[0][0]);
+            Assert.Equal(150m, Rows("select Amount from BondTransaction where BondTransactionKey = @p0", 2)[0][0]);
         }
 
         [Fact]
@@ -128,12 +128,12 @@ namespace Bonds.Tests
             Assert.Contains("ebBond: 2\n", Run("popup ebBond", "type srBondTrackingNumber 2..2", "press QuickSearch",
                 "select gdSearch 2", "press Select"));
             Assert.Contains("    2 | 2 | 0\n", Run("accept grBonds"));
-            Assert.Equal(1, Rows("select * from BondApplication where Bond = 2 and ApKey = 2").Count);
+            Assert.Equal(1, Rows("select * from BondApplication where Bond = @p0 and ApKey = @p1", 2, 2).Count);
             Assert.Contains("ebBond: 999  ! The value is not valid.", Run("type ebBond 999", "accept grBonds"));
             Assert.Equal(0, Rows("select * from BondApplication where Bond = @p0", 999).Count);
 
             Assert.DoesNotContain("    2 | 2 |", Run("delete grBonds 2"));
-            Assert.Equal(0, Rows("select * from BondApplication where Bond = 2").Count);
+            Assert.Equal(0, Rows("select * from BondApplication where Bond = @p0", 2).Count);
             string inUse = Run("delete grBonds 1");
             Assert.Contains("message: A transaction of the bond uses this application", inUse);
             Assert.Contains("    1 | 1 | 300\n", inUse);

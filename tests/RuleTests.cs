@@ -67,7 +67,7 @@ namespace Bonds.Tests
             Assert.Contains("== Bond Transaction", refused);
             Assert.Equal(1, Rows("select * from BondTransaction").Count);
             Run("answer OK", "type ebAmount 500", "press btnSave");
-            Assert.Equal(1, Rows("select * from BondTransaction where TransactionType = 'Release' and Amount = 500").Count);
+            Assert.Equal(1, Rows("select * from BondTransaction where TransactionType = @p0 and Amount = @p1", "Release", 500m).Count);
         }
 
         [Fact]
@@ -79,9 +79,9 @@ namespace Bonds.Tests
             Run("type ddbCDRFam Planning", "type ebPlanNo P-2001", "press btnSave");
 
             Assert.Contains("message: A transaction of the bond uses this application", Run("delete gdApplications 1"));
-            Assert.Equal(1, Rows("select * from BondApplication where ApKey = 2").Count);
+            Assert.Equal(1, Rows("select * from BondApplication where ApKey = @p0", 2).Count);
             Run("answer OK", "delete gdApplications 2");
-            Assert.Equal(0, Rows("select * from BondApplication where ApKey = 4").Count);
+            Assert.Equal(0, Rows("select * from BondApplication where ApKey = @p0", 4).Count);
         }
     }
 }
