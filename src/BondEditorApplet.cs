@@ -1073,8 +1073,7 @@ namespace Welririx.CDR
                                 {
                                     oBondAppl.Bond.BondKey = oBond.BondKey;
 
-                                    // The result of the add is not added to result.
-                                    oBondAppl.AddBondApplication();
+                                    result += oBondAppl.AddBondApplication();
                                 }
                             }
 
@@ -1089,9 +1088,7 @@ namespace Welririx.CDR
                     }
                     else
                     {
-                        // The update result is not added to result, so a failed update still
-                        // closes the modal.
-                        oBondAppl.UpdateBondApplication();
+                        result += oBondAppl.UpdateBondApplication();
 
                         // Update the UI.
                         oBond.BondApplications.Clear();
@@ -1159,10 +1156,14 @@ namespace Welririx.CDR
                             {
                                 oApplication.BondApplicationKey = iBondApplKey;
                                 oApplication.LoadByKey();
-                                // The entry leaves the in-memory collection before the stored
+                                // The entry leaves the in-memory collection only once the stored
                                 // record is deleted.
-                                result += oBond.BondApplications.RemoveByKey(iBondApplKey);
-                                result += oApplication.DeleteBondApplication();
+                                Result deleteResult = oApplication.DeleteBondApplication();
+                                result += deleteResult;
+                                if (deleteResult.IsSuccess)
+                                {
+                                    result += oBond.BondApplications.RemoveByKey(iBondApplKey);
+                                }
                             }
                             else
                             {
@@ -1176,11 +1177,10 @@ namespace Welririx.CDR
                         {
                             // Set an error if we are unable to delete the BondApplication because of an existing transaction.
                             string errorMessage = null;
-                            // This assignment replaces result, dropping results gathered for
-                            // earlier keys.
-                            result = LoadLocalString(ref errorMessage, "ApplicationUsedByTransaction");
+                            Result messageResult = LoadLocalString(ref errorMessage, "ApplicationUsedByTransaction");
+                            result += messageResult;
 
-                            if (result.IsSuccess)
+                            if (messageResult.IsSuccess)
                             {
                                 OpenMessageBox(errorMessage);
                             }

@@ -53,6 +53,9 @@ namespace Bonds.Tests
             Assert.Equal(1, Rows("select * from BondContact where Contact = @p0 and Capacity = @p1", 2, "Agent").Count);
             Run("dblclick gdApplications 1", "type HTMLComments1 Phase one", "press btnSave");
             Assert.Equal("Phase one", Rows("select Comments from BondApplication where BondApplicationKey = @p0", 1)[0][0]);
+            Run("dblclick gdApplications 1", "type HTMLComments1 Phase two");
+            Rows("delete from BondApplication where BondApplicationKey = @p0", 1);
+            Assert.Contains("result: Success 0 (no data)", Run("press btnSave"));
             Run("press btnNewTransaction", "type DropDownBox1 Release", "type ebAmount 200", "press btnSave");
             Assert.Equal(1, Rows("select * from BondTransaction where Bond = @p0 and TransactionType = @p1 and Application = @p2", 1, "Release", 1).Count);
             string screen = Run("dblclick gdTransactions 2", "type ebAmount 150", "press btnSave");
