@@ -814,16 +814,14 @@ namespace Welririx.CDR
                         }
                         if (remove)
                         {
-                            // Removals are added into rtn, but the refusal branch assigns rtn
-                            // instead, so a later refusal replaces the results of earlier
-                            // removals.
                             rtn += bond.BondApplications.RemoveByKey(key);
                         }
                         else 
                         {
                             string message = null;
-                            rtn = LoadLocalString(ref message, "ApplicationUsedByTransaction");
-                            if (rtn.IsSuccess) 
+                            Result messageResult = LoadLocalString(ref message, "ApplicationUsedByTransaction");
+                            rtn += messageResult;
+                            if (messageResult.IsSuccess) 
                             {
                                 OpenMessageBox(message);
                             }

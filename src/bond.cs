@@ -149,20 +149,20 @@ namespace Welririx.CDR
                     {
                         ia.BondApplicationKey = key;
                         ia.LoadByKey();
-                        result = ia.DeleteBondApplication();
+                        Result deleteResult = ia.DeleteBondApplication();
                         // The delete call reports a bond still used by a transaction through this
                         // result code; the bond stays linked and a localized warning is shown
                         // instead.
-                        if (result.Code == 2319996L)
+                        if (deleteResult.Code == 2319996L)
                         {
                             string message = "ApplicationUsedByTransaction";
-                            // The result is overwritten here, so after a blocked delete the method
-                            // returns the outcome of loading the message text, not the delete
-                            // failure.
-                            result = LoadLocalString(ref message, "ApplicationUsedByTransaction");
-                            if (result.IsSuccess)
+                            // A blocked delete gives the outcome of loading the message text, not
+                            // the delete failure; other results add up over the keys.
+                            deleteResult = LoadLocalString(ref message, "ApplicationUsedByTransaction");
+                            if (deleteResult.IsSuccess)
                                 OpenMessageBox(message);
                         }
+                        result += deleteResult;
                     }
                 }
 

@@ -140,6 +140,9 @@ namespace Bonds.Tests
             string inUse = Run("delete grBonds 1");
             Assert.Contains("message: A transaction of the bond uses this application", inUse);
             Assert.Contains("    1 | 1 | 300\n", inUse);
+            Run("type ebBond 2", "accept grBonds");
+            Rows("delete from BondApplication where BondApplicationKey = @p0", 3);
+            Assert.Contains("result: Success 0 (no data)", Run("delete grBonds 3 1"));
         }
 
         [Fact]
