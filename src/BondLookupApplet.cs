@@ -12,7 +12,7 @@ namespace Welririx.CDR
 	using Welririx.UI.Web.Events;
 
 	/// <summary>
-	/// Summary description for BondSearch.
+	/// Summary description for BondLookupApplet.
 	/// </summary>
 	public class BondLookupApplet : SearchApplet
 	{
@@ -127,9 +127,9 @@ namespace Welririx.CDR
 
                   
 
-                    Button btnSelectButton = new Button();
-                    btnSelectButton.PredefinedType = Button.PredefinedButtons.Recent;
-                    navigationBar.Items.Add(btnSelectButton);
+                    Button btnRecent = new Button();
+                    btnRecent.PredefinedType = Button.PredefinedButtons.Recent;
+                    navigationBar.Items.Add(btnRecent);
 
                     Button btnClear = new Button();
                     btnClear.PredefinedType = Button.PredefinedButtons.ClearForm;

@@ -138,22 +138,22 @@ namespace Welririx.CDR
 
             if (gsBonds != null)
             {
-                IBondApplication ia = (IBondApplication)NewComponent("Welririx.CDR.BondApplication");
+                IBondApplication bondApplication = (IBondApplication)NewComponent("Welririx.CDR.BondApplication");
                 IApplication app = (IApplication)CompList.GetByID(m_COMPID_Application);
 
-                if (ia != null)
+                if (bondApplication != null)
                 {
                     // Each deleted key is loaded into the same component before deleting, so every
                     // pass works on its own bond link; with no deleted keys nothing is removed.
                     foreach (int key in gsBonds.DeletedKeys)
                     {
-                        ia.BondApplicationKey = key;
-                        ia.LoadByKey();
-                        Result deleteResult = ia.DeleteBondApplication();
+                        bondApplication.BondApplicationKey = key;
+                        bondApplication.LoadByKey();
+                        Result deleteResult = bondApplication.DeleteBondApplication();
                         // The delete call reports a bond still used by a transaction through this
                         // result code; the bond stays linked and a localized warning is shown
                         // instead.
-                        if (deleteResult.Code == 2319996L)
+                        if (deleteResult.Code == BondApplication.ApplicationUsedByTransaction)
                         {
                             string message = "ApplicationUsedByTransaction";
                             // A blocked delete gives the outcome of loading the message text, not
