@@ -1012,7 +1012,6 @@ namespace Welririx.CDR
         public Result OnNewBond()
         {
             Result rtn = Result.Success;
-            IBond bond = (IBond)CompList.GetByID(m_COMPID_Bond);
             rtn = base.CallChildApplet("Welririx.CDR.BondCreateApplet");
             return rtn;
         }

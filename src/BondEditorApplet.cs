@@ -174,7 +174,7 @@ namespace Welririx.CDR
         {
             // The window opens before the info viewer is set up, and the result of each step is
             // added to one Result.
-            Result result = (Result)OpenWindow(this.PageUrl, 750, 686);
+            Result result = OpenWindow(this.PageUrl, 750, 686);
 
             // call IVA method for standard IVA behaviour
             result += InitInfoViewer(oKey, m_COMPID_Bond);
@@ -220,7 +220,7 @@ namespace Welririx.CDR
                 VisualDelegate vdChild = FindChild(childMoniker);
                 if (vdChild != null) RemoveChild(vdChild.AppletID);
 
-                result = (Result)AddChildAppletEx(null, childMoniker, "uccContact", childBind, 
+                result = AddChildAppletEx(null, childMoniker, "uccContact", childBind, 
                     new Object[] { true, false });
             }
             // The BondTransactionEditor
@@ -1286,7 +1286,7 @@ namespace Welririx.CDR
             if (strAppletMoniker != null)
             {
                 // The viewer gets the family-specific key, not the shared ApplicationKey.
-                result += CallChildApplet(strAppletMoniker, (EventDelegate)null, new object[] { oApplication.CDRProductFamilyApplicationKey });
+                result += CallChildApplet(strAppletMoniker, null, new object[] { oApplication.CDRProductFamilyApplicationKey });
             }
 
             return result;

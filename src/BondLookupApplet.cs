@@ -411,8 +411,7 @@ namespace Welririx.CDR
                 GridState gData = (GridState) this.GetControlValueContaining("gdSearch");
                 if (gData != null)
                 {
-                    IBond writebond = null;
-                    writebond = (IBond) this.NewComponent("Welririx.CDR.Bond");
+                    IBond writebond = (IBond) this.NewComponent("Welririx.CDR.Bond");
                     // The key is read again from the grid here, not taken from the confirmation
                     // step.
                     writebond.PrimaryKey = gData.SelectedKey;
@@ -422,12 +421,12 @@ namespace Welririx.CDR
                     if (result.IsSuccess && !result.IsNoDataFound)
                     {
                         // Delete the bond contacts and transactions
-                        foreach (IBondContact contact in ((IBondBase) writebond).BondContacts)
+                        foreach (IBondContact contact in writebond.BondContacts)
                         {
                             result += contact.DeleteBondContact();
                         }
 
-                        foreach (IBondTransaction bondTrans in ((IBondBase) writebond).BondTransactions)
+                        foreach (IBondTransaction bondTrans in writebond.BondTransactions)
                         {
                             result += bondTrans.DeleteBondTransaction();
                         }
@@ -436,7 +435,7 @@ namespace Welririx.CDR
                         // contacts and transactions have been deleted.
                         writebond.LoadByKey();
                         // DeleteBondApplications
-                        foreach (IBondApplication application in ((IBondBase) writebond).BondApplications)
+                        foreach (IBondApplication application in writebond.BondApplications)
                         {
                             result += application.DeleteBondApplication();
                         }
@@ -450,7 +449,7 @@ namespace Welririx.CDR
                         if (result.IsSuccess)
                         {
                             string szMessage = "DeleteSuccess";
-                            this.LoadLocalString(ref szMessage, "DeleteSuccess", ((object) gData.SelectedKey).ToString());
+                            this.LoadLocalString(ref szMessage, "DeleteSuccess", gData.SelectedKey.ToString());
                             result += this.OpenMessageBox(szMessage);
 
                             // refresh the search
